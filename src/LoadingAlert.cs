@@ -102,7 +102,7 @@ public class LoadingAlert : MonoBehaviour
     /// <param name="content">Content.</param>
     /// <param name="alertDelFun">Alert del fun.</param>
     /// <param name="alertContent">Alert content.</param>
-    public void Alert(string content, AlertDelegate alertDelFun, string alertContent = "")
+    public void Alert(string content, AlertDelegate alertDelFun = null, string alertContent = "")
     {
         gameObject.SetActive(true);
 
