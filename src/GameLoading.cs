@@ -1082,6 +1082,7 @@ public class GameLoading : MonoBehaviour
         ResInfo resInfo = (ResInfo)param1;
         Dylib.File.DownLoadFile loadResFail = new Dylib.File.DownLoadFile(Setting.SERVER_RESOURCE_ADDR + resInfo.path);
         loadResFail.SetSize(resInfo.size);
+        loadResFail.MD5 = resInfo.md5;
         loadResFail.GetContentWhenReady(LoadResComplete, LoadResFault, resInfo);
         m_loadResList.Add(loadResFail);
     }
