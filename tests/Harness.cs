@@ -44,7 +44,7 @@ public class Harness : IDisposable
         }
         Application.dataPath = BaseDir;
         Application.streamingAssetsPath = streamingAssets;
-        Application.persistentDataPath = Path.Combine(Temp, "persistent" + ++m_runs);
+        Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Temp, "persistent" + ++m_runs)).FullName;
         Application.isEditor = false;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Setting.USE_ASSET_BUNDLE = true;

@@ -17,6 +17,7 @@ namespace UnityEngine
         private static readonly HttpClient s_client = new HttpClient();
         private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
         private volatile bool m_isDone;
+        private volatile int m_doneFrame;
         private volatile float m_progress;
         private byte[] m_bytes;
         private string m_error;
@@ -34,13 +35,14 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone { get { return m_isDone; } }
+        // As in the player, a result shows at the next frame, never within the frame that asked.
+        public bool isDone { get { return m_isDone && EngineLoop.frameCount > m_doneFrame; } }
 
         public float progress { get { return m_progress; } }
 
-        public string error { get { return m_isDone ? m_error : null; } }
+        public string error { get { return isDone ? m_error : null; } }
 
-        public byte[] bytes { get { return m_isDone ? m_bytes : null; } }
+        public byte[] bytes { get { return isDone ? m_bytes : null; } }
 
         public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 
@@ -74,6 +76,7 @@ namespace UnityEngine
                 m_error = (e.InnerException ?? e).Message;
             }
             m_progress = 1f;
+            m_doneFrame = EngineLoop.frameCount;
             m_isDone = true;
         }
 
