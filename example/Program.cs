@@ -5,6 +5,7 @@
 // Usage: dotnet run --project example [server folder, default example/server] [persistent folder, default ./persistent]
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -102,7 +103,7 @@ public static class Program
             for (; calls < AndroidActivity.instance.Calls.Count; calls++)
             {
                 object[] call = AndroidActivity.instance.Calls[calls];
-                Console.WriteLine("SDK call: " + call[0] + "(" + string.Join(", ", call, 1, call.Length - 1) + ")");
+                Console.WriteLine("SDK call: " + call[0] + "(" + string.Join(", ", call.Skip(1)) + ")");
                 if ((string)call[0] == "GotoGooglePlay" || (string)call[0] == "InstallApk")
                 {
                     return true;

@@ -127,8 +127,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes;
-
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
     }
 
     public class AssetBundle : Object

@@ -108,11 +108,6 @@ namespace Dylib.File
             return m_bytes;
         }
 
-        public float GetProgress()
-        {
-            return m_size > 0 ? Math.Min(1f, GetKBDownloaded() / (float)m_size) : (m_isDone ? 1f : 0f);
-        }
-
         public bool IsDone()
         {
             return m_isDone;

@@ -12,10 +12,8 @@ namespace Dylib.File
     {
         object GetContent();
         string GetUrl();
-        float GetProgress();
         bool IsDone();
         //null or empty when the load succeeded
         string GetError();
-        void Clear();
     }
 }
