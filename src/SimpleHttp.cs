@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Text;
 
 public enum HTTP_TYPE
 {
@@ -37,21 +36,8 @@ public class SimpleHttp : MonoBehaviour
     private void Send(HttpInfo info)
     {
         m_info = info;
-        byte[] data = info.byteData;
-        if (data == null)
-        {
-            StringBuilder form = new StringBuilder();
-            if (info.formData != null)
-            {
-                foreach (KeyValuePair<string, string> kv in info.formData)
-                {
-                    form.Append(form.Length > 0 ? "&" : "").Append(WWW.EscapeURL(kv.Key)).Append('=').Append(WWW.EscapeURL(kv.Value));
-                }
-            }
-            data = Encoding.UTF8.GetBytes(form.ToString());
-        }
         m_startTime = Time.time;
-        m_www = new WWW(info.url, data);
+        m_www = new WWW(info.url, info.byteData != null ? info.byteData : new byte[0]);
     }
 
     void Update()
