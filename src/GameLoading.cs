@@ -1461,7 +1461,7 @@ public class GameLoading : MonoBehaviour
         return str;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         MyThread.DownLoadThreadPool.instance.isStop = true;
     }

@@ -4,7 +4,8 @@ using System.Threading;
 namespace MyThread
 {
     /// <summary>
-    /// A few background threads that run queued downloads; isStop ends them.
+    /// A few background threads that run queued downloads; isStop ends them, and the next use of
+    /// instance starts a new pool.
     /// </summary>
     public class DownLoadThreadPool
     {
@@ -18,7 +19,7 @@ namespace MyThread
         {
             get
             {
-                if (m_instance == null)
+                if (m_instance == null || m_instance.isStop)
                 {
                     m_instance = new DownLoadThreadPool();
                 }
