@@ -1006,11 +1006,12 @@ public class GameLoading : MonoBehaviour
 				}
 				CompressHelper.DecompressDownloadBytesLZMA(monitor.getBytes(),newPath,monitor.getTotleSize());
 			} else {
-            	FileStream fsRead = FileUtils.Instance.CreateFile( downloadPath ,FileMode.Create);
+            	using (FileStream fsRead = FileUtils.Instance.CreateFile( downloadPath ,FileMode.Create)){
 				fsRead.Write(monitor.getBytes(),0,monitor.getTotleSize());
 	            fsRead.Flush();
 	            fsRead.Close();
 	            fsRead.Dispose();
+            	}
 			}
 
 			//更新数据写入已经下载列表中
