@@ -11,15 +11,17 @@ public class AndroidSDKHelper
     {
         try
         {
-            AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            // The activity can be null before the player has started, in which case the call is
-            // silently skipped with no log.
-            AndroidJavaObject currentActivity = ajc.GetStatic<AndroidJavaObject>("currentActivity");
-            if (currentActivity != null)
+            using (AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject currentActivity = ajc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                // Arguments are passed as given; their count and types must match a Java method of
-                // that name or the call throws and is only logged.
-                currentActivity.Call(methodName, param);
+                // The activity can be null before the player has started, in which case the call is
+                // silently skipped with no log.
+                if (currentActivity != null)
+                {
+                    // Arguments are passed as given; their count and types must match a Java method of
+                    // that name or the call throws and is only logged.
+                    currentActivity.Call(methodName, param);
+                }
             }
         }
         catch (System.Exception e)

@@ -15,8 +15,13 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
+        // The stand-in holds no Java reference, so there is nothing to release.
+        public void Dispose()
+        {
+        }
+
         public virtual void Call(string methodName, params object[] args)
         {
             throw new AndroidJavaException("java.lang.NoSuchMethodError: " + methodName);
