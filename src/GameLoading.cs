@@ -93,7 +93,7 @@ public class GameLoading : MonoBehaviour
     //apk文件名字（区分平台）
     private string m_apkFilePath = "/ylws_{0}_{1}.apk";
     //时间戳（用于去掉请求缓存）
-    private double m_timSpan;
+    private double m_timeStamp;
 
 	private string downloadString = "updateRes";
 
@@ -160,7 +160,7 @@ public class GameLoading : MonoBehaviour
 
                 //取得开始加载时时间戳，用于加入请求去cache
                 System.DateTime startTime = new System.DateTime(1970, 1, 1);// 当地时区
-                m_timSpan = (System.DateTime.Now - startTime).TotalMilliseconds;
+                m_timeStamp = (System.DateTime.Now - startTime).TotalMilliseconds;
 
                 //2s后播放logo消失动画
 
@@ -179,10 +179,10 @@ public class GameLoading : MonoBehaviour
             }
 
             //用于显示提示
-            Transform LoadingAlert = m_loadUI.transform.Find("alert");
-            if (LoadingAlert != null)
+            Transform alertTransform = m_loadUI.transform.Find("alert");
+            if (alertTransform != null)
             {
-                m_loadingAlert = LoadingAlert.gameObject.AddComponent<LoadingAlert>();
+                m_loadingAlert = alertTransform.gameObject.AddComponent<LoadingAlert>();
             }
         }
 
@@ -427,7 +427,7 @@ public class GameLoading : MonoBehaviour
     {
         m_state = LoadState.GET_VERSION;
         SetProgress(0.8f);
-        Dylib.File.TextFile s_versionFile = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_versionFilePath + "?v" + m_timSpan);
+        Dylib.File.TextFile s_versionFile = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_versionFilePath + "?v" + m_timeStamp);
         s_versionFile.GetContentWhenReady(LoadServerVersionComplete,LoadServerVersionFault);
     }
 
@@ -719,7 +719,7 @@ public class GameLoading : MonoBehaviour
         if (NeedUpdate(m_clientVersion, m_serverVersion))
         {
             m_state = LoadState.CHECK_UPDATE;
-            Dylib.File.TextFile s_decompressConfig = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_decompressFilePath + "?v" + m_timSpan);
+            Dylib.File.TextFile s_decompressConfig = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_decompressFilePath + "?v" + m_timeStamp);
             s_decompressConfig.GetContentWhenReady(LoadServerDecompressConfigComplete, LoadServerDecompressConfigFault);
         }
         else
@@ -769,7 +769,7 @@ public class GameLoading : MonoBehaviour
 
     private void LoadServerResListFile()
     {
-        Dylib.File.TextFile s_resListFile = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_resListFilePath + "?v" + m_timSpan);
+        Dylib.File.TextFile s_resListFile = new Dylib.File.TextFile(Setting.SERVER_RESOURCE_ADDR + m_resListFilePath + "?v" + m_timeStamp);
         s_resListFile.GetContentWhenReady(LoadServerResListFileComplete, LoadServerResListFileFault);
     }
 
@@ -968,11 +968,11 @@ public class GameLoading : MonoBehaviour
 
         for (int i = 0; i < m_updateResList.Count; i++)
         {
-            Dylib.File.DownLoadFile m_loadRes = new Dylib.File.DownLoadFile(Setting.SERVER_RESOURCE_ADDR + m_updateResList[i].path);
-            m_loadRes.SetSize(m_updateResList[i].size);
-            m_loadRes.MD5 = m_updateResList[i].md5;
-            m_loadRes.GetContentWhenReady(LoadResComplete, LoadResFault, m_updateResList[i]);
-            m_loadResList.Add(m_loadRes);
+            Dylib.File.DownLoadFile loadRes = new Dylib.File.DownLoadFile(Setting.SERVER_RESOURCE_ADDR + m_updateResList[i].path);
+            loadRes.SetSize(m_updateResList[i].size);
+            loadRes.MD5 = m_updateResList[i].md5;
+            loadRes.GetContentWhenReady(LoadResComplete, LoadResFault, m_updateResList[i]);
+            m_loadResList.Add(loadRes);
         }
     }
 
@@ -995,19 +995,19 @@ public class GameLoading : MonoBehaviour
             string folderPath = downloadPath.Substring(0, downloadPath.LastIndexOf('/'));
             CreateFolder(folderPath);
 
-            Dylib.File.DownLoadFile monitor = file as Dylib.File.DownLoadFile;
+            Dylib.File.DownLoadFile downloadFile = file as Dylib.File.DownLoadFile;
             //普通文件：直接写入内容
-			if (monitor.GetUrl().Contains(".unity3d"))
+			if (downloadFile.GetUrl().Contains(".unity3d"))
 			{
                 string newPath = downloadPath.Replace(".unity3d", ".assetbundle");
 				if (!IsInsideFolder(Application.persistentDataPath, newPath))
 				{
 					throw new IOException("Resource path outside data folder: " + path);
 				}
-				CompressHelper.DecompressDownloadBytesLZMA(monitor.getBytes(),newPath,monitor.getTotleSize());
+				CompressHelper.DecompressDownloadBytesLZMA(downloadFile.getBytes(),newPath,downloadFile.getTotleSize());
 			} else {
             	using (FileStream fsRead = FileUtils.Instance.CreateFile( downloadPath ,FileMode.Create)){
-				fsRead.Write(monitor.getBytes(),0,monitor.getTotleSize());
+				fsRead.Write(downloadFile.getBytes(),0,downloadFile.getTotleSize());
 	            fsRead.Flush();
 	            fsRead.Close();
 	            fsRead.Dispose();
@@ -1017,12 +1017,12 @@ public class GameLoading : MonoBehaviour
 			//更新数据写入已经下载列表中
 			FileStream alreadyRes = FileUtils.Instance.CreateFile( downloadListPath, FileMode.Append );
 			using (StreamWriter sw=new StreamWriter(alreadyRes)){
-				sw.WriteLine (((ResInfo)param1).path+","+((ResInfo)param1).md5+","+((ResInfo)param1).size);
+				sw.WriteLine (res.path+","+res.md5+","+res.size);
 				sw.Close ();
 				sw.Dispose ();
 				alreadyRes.Close();
 			}
-			monitor.Clear ();
+			downloadFile.Clear ();
         }
         catch (Exception)
         {
@@ -1103,18 +1103,18 @@ public class GameLoading : MonoBehaviour
         {
             codePath = Setting.FILEPATH + m_codeFilePath;
         }
-        Dylib.File.WWWFile m_codeFile = new Dylib.File.WWWFile(codePath);
-        m_codeFile.GetContentWhenReady(LoadCodeComplete);
+        Dylib.File.WWWFile codeFile = new Dylib.File.WWWFile(codePath);
+        codeFile.GetContentWhenReady(LoadCodeComplete);
     }
 
     //Code File加载完成
     private void LoadCodeComplete(Dylib.File.IFile file, object param1, object param2, object param3)
     {
-        Dylib.File.WWWFile m_codeFile = file as Dylib.File.WWWFile;
-        TextAsset codeAsset = m_codeFile.GetWWW().assetBundle.mainAsset as TextAsset;
-        Assembly asse = Assembly.Load(codeAsset.bytes);
-        Dylib.File.FileLoader.instance.assembly = asse;
-        Type type = asse.GetType("Game");
+        Dylib.File.WWWFile codeFile = file as Dylib.File.WWWFile;
+        TextAsset codeAsset = codeFile.GetWWW().assetBundle.mainAsset as TextAsset;
+        Assembly assembly = Assembly.Load(codeAsset.bytes);
+        Dylib.File.FileLoader.instance.assembly = assembly;
+        Type type = assembly.GetType("Game");
         if (type != null)
         {
             gameObject.AddComponent(type);
@@ -1123,8 +1123,8 @@ public class GameLoading : MonoBehaviour
         {
             Logger.LogError("can't find Game in Dll");
         }
-        m_codeFile.Clear();
-        m_codeFile = null;
+        codeFile.Clear();
+        codeFile = null;
         m_state = LoadState.NONE;
     }
 
