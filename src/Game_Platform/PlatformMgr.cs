@@ -578,8 +578,7 @@ namespace Game_Platform
 				GameObject.Destroy(m_screenshotHelper);
 				m_screenshotHelper = null;
 			}
-			// This path must stay equal to the one built from FB_SHARE_IMAGE_NAME in FBShare.
-			string fbShareImagePath = Application.persistentDataPath + "/fb_share.png";
+			string fbShareImagePath = Application.persistentDataPath + "/" + FB_SHARE_IMAGE_NAME;
 			if (File.Exists(fbShareImagePath))
 			{
 				AndroidSDKHelper.FuncCall("FBShareImage", new object[1] {fbShareImagePath});
@@ -588,10 +587,10 @@ namespace Game_Platform
 		
 		public void FBShareFail()
 		{
-			GameObject smallMapListener = GameObject.Find("GameModel");
-			if (smallMapListener != null)
+			GameObject gameModel = GameObject.Find("GameModel");
+			if (gameModel != null)
 			{
-				smallMapListener.SendMessage("FBShareFail", SendMessageOptions.DontRequireReceiver);
+				gameModel.SendMessage("FBShareFail", SendMessageOptions.DontRequireReceiver);
 			} 
         }
 
@@ -738,8 +737,8 @@ namespace Game_Platform
 		public static Dictionary<int, string> GetPlatformList()
 		{				
 			
-			// Keys must stay unique, because Dictionary.Add throws on a duplicate. IDs 11, 47 and
-			// 48 have no name here.
+			// Keys must stay unique, because Dictionary.Add throws on a duplicate. ID 11 has no
+			// name here.
 			Dictionary<int, string> platformList = new Dictionary<int, string>();
 			platformList.Add(-2, "GATA");
             platformList.Add(-1, "localnet");
@@ -1111,10 +1110,10 @@ namespace Game_Platform
 		
 		public void ShowErrorMsg(string msg)
 		{
-			GameObject smallMapListener = GameObject.Find("GameModel");
-			if (smallMapListener != null)
+			GameObject gameModel = GameObject.Find("GameModel");
+			if (gameModel != null)
 			{
-				smallMapListener.SendMessage("ShowErrorMsg", msg, SendMessageOptions.DontRequireReceiver);
+				gameModel.SendMessage("ShowErrorMsg", msg, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 
