@@ -34,10 +34,10 @@ public class LoadingLanguage
         foreach (XMLNode lang in langList)
         {
             string sID = lang.GetValue("@id");
-            string sVlaue = lang.text();
+            string sValue = lang.text();
             if (!m_dictLanguage.ContainsKey(sID))
             {
-                m_dictLanguage.Add(sID, sVlaue);
+                m_dictLanguage.Add(sID, sValue);
             }
         }
     }
